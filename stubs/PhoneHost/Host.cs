@@ -32,7 +32,7 @@ namespace PhoneHost
 			Raise(PhoneApplicationService.Current, "Launching", new LaunchingEventArgs());
 			string first = "/" + (string)XDocument.Load(Path.Combine(InstallFolder, "Properties/WMAppManifest.xml")).Descendants("DefaultTask").First().Attribute("NavigationPage");
 			Frame.Navigate(new Uri(address ?? first, UriKind.Relative));
-			Run();
+			Pass(1);
 			return this;
 		}
 
@@ -62,6 +62,9 @@ namespace PhoneHost
 		}
 
 		public void Run() => Dispatcher.Run();
+
+		/// <summary>Lets time pass on the phone, so that animations end.</summary>
+		public void Pass(double seconds) => Dispatcher.Run(TimeSpan.FromSeconds(seconds));
 
 		/// <summary>Runs the dispatcher until the condition holds, for work that ends on other threads (10 s at most).</summary>
 		public bool RunUntil(Func<bool> condition)
@@ -96,7 +99,7 @@ namespace PhoneHost
 		public void Close() => Raise(PhoneApplicationService.Current, "Closing", new ClosingEventArgs());
 
 		/// <summary>The user's input: raises the element's event on the UI thread, as the phone does.</summary>
-		public void Raise(object element, string name, EventArgs args)
+		public void Raise(object element, string name, EventArgs args, bool run = true)
 		{
 			FieldInfo field = null;
 			for (var t = element.GetType(); field == null && t != null; t = t.BaseType)
@@ -104,7 +107,7 @@ namespace PhoneHost
 			var handler = (Delegate)field.GetValue(element);
 			if (handler != null)
 				Dispatcher.UI.BeginInvoke(() => handler.DynamicInvoke(element, args));
-			Run();
+			if (run) Run();
 		}
 
 		public void Click(ButtonBase button)

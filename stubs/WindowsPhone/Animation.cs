@@ -1,5 +1,6 @@
 // Stand-in for Silverlight's animations (System.Windows.Media.Animation): a storyboard sets each animation's
-// end value on its target at once and reports Completed through the dispatcher; nothing moves in between.
+// end value on its target at once and reports Completed through the dispatcher once its duration has passed;
+// nothing moves in between.
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
@@ -53,7 +54,7 @@ namespace System.Windows.Media.Animation
 				if (!pending) return;
 				pending = false;
 				RaiseCompleted();
-			});
+			}, Children.Select(c => c.Duration.TimeSpan).Append(Duration.TimeSpan).Max());
 		}
 
 		public void Pause() => pending = false;

@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Data;
 using System.Windows.Threading;
@@ -224,17 +225,31 @@ namespace System.Windows.Threading
 	{
 		internal static readonly Dispatcher UI = new Dispatcher();
 		static readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
+		static readonly List<(TimeSpan Due, Action Action)> timers = new List<(TimeSpan, Action)>();
+		static TimeSpan now;
 
 		public void BeginInvoke(Action a) => queue.Enqueue(a);
 
+		/// <summary>Runs the action once the phone's clock has passed the delay.</summary>
+		internal void BeginInvoke(Action a, TimeSpan delay) => timers.Add((now + delay, a));
+
 		public bool CheckAccess() => true;
 
-		/// <summary>Runs what is queued, until nothing is; an exception goes to Application.UnhandledException,
-		/// and one that stays unhandled ends the app, as on the phone.</summary>
-		public static void Run()
+		/// <summary>Runs what is queued, and what falls due while the clock passes the given time; an exception
+		/// goes to Application.UnhandledException, and one that stays unhandled ends the app, as on the phone.</summary>
+		public static void Run(TimeSpan pass = default)
 		{
-			while (!WindowsPhone.Phone.Exited && queue.TryDequeue(out var a))
+			var until = now + pass;
+			while (!WindowsPhone.Phone.Exited)
 			{
+				if (!queue.TryDequeue(out var a))
+				{
+					var next = timers.Where(t => t.Due <= until).OrderBy(t => t.Due).FirstOrDefault();
+					if (next.Action == null) break;
+					timers.Remove(next);
+					now = next.Due;
+					a = next.Action;
+				}
 				try { a(); }
 				catch (Exception e)
 				{
@@ -246,9 +261,14 @@ namespace System.Windows.Threading
 						WindowsPhone.Phone.End("unhandled " + e);
 				}
 			}
+			if (until > now) now = until;
 		}
 
-		internal static void Clear() => queue.Clear();
+		internal static void Clear()
+		{
+			queue.Clear();
+			timers.Clear();
+		}
 	}
 }
 

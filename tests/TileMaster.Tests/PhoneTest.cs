@@ -1,4 +1,7 @@
 using System.IO.IsolatedStorage;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 using PhoneHost;
 using WindowsPhone;
 
@@ -15,6 +18,20 @@ namespace TileMaster.Tests
 		{
 			Phone.Reset();
 		}
+
+		protected T Named<T>(string name) => (T)Host.Page.FindName(name);
+
+		/// <summary>The elements a list made for its items.</summary>
+		protected static List<FrameworkElement> Items(ItemsControl list) => PhoneHost.Host.Elements(list).Where(e => e.Parent == list).ToList();
+
+		/// <summary>Creates a tile of the kind through the main page's menu.</summary>
+		protected void Create(string kind) => Host.Click(Host.Find<Button>(b => (string)b.Content == kind));
+
+		protected void Drag(double x) => Host.Raise(Named<Grid>("LayoutRoot"), "ManipulationDelta",
+			new ManipulationDeltaEventArgs { DeltaManipulation = new ManipulationDelta { Translation = new Point(x, 0) } });
+
+		protected void Release(double velocity, bool run = true) => Host.Raise(Named<Grid>("LayoutRoot"), "ManipulationCompleted",
+			new ManipulationCompletedEventArgs { FinalVelocities = new ManipulationVelocities { LinearVelocity = new Point(velocity, 0) } }, run);
 
 		protected static string ReadFile(string name)
 		{
