@@ -322,7 +322,7 @@ namespace System.Windows.Media
 
 		public static Color Parse(string s)
 		{
-			uint v = uint.Parse(s.TrimStart('#'), NumberStyles.HexNumber);
+			uint v = s == "Transparent" ? 0 : uint.Parse(s.TrimStart('#'), NumberStyles.HexNumber);
 			return FromArgb((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
 		}
 
