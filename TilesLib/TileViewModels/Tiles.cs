@@ -35,8 +35,10 @@ namespace TilesLib.TileViewModels
 	{
 		public ConnectionSettingsType Setting { get; set => Set(ref field, value); }
 
+		[XmlIgnore]
 		public override IList MediaItems => Enum.GetValues(typeof(ConnectionSettingsType));
 
+		[XmlIgnore]
 		public override object MediaItem { get => Setting; set => Setting = (ConnectionSettingsType)value; }
 
 		public override void Execute() => MainViewModel.Decoupler.OpenConnectionSettings(Setting);
@@ -87,8 +89,10 @@ namespace TilesLib.TileViewModels
 
 		public string Text { get; set => Set(ref field, value); }
 
+		[XmlIgnore]
 		public override IList MediaItems => Enum.GetValues(typeof(SearchEngine));
 
+		[XmlIgnore]
 		public override object MediaItem { get => Engine; set => Engine = (SearchEngine)value; }
 
 		public override void Execute() => MainViewModel.Decoupler.Search(Engine, Text);
@@ -107,8 +111,10 @@ namespace TilesLib.TileViewModels
 
 		public string Text { get; set => Set(ref field, value); }
 
+		[XmlIgnore]
 		public override IList MediaItems => Enum.GetValues(typeof(MarketplaceContentType));
 
+		[XmlIgnore]
 		public override object MediaItem { get => ContentType; set => ContentType = (MarketplaceContentType)value; }
 
 		public override void Execute() => MainViewModel.Decoupler.OpenMarketplaceSearch(ContentType, Text);
@@ -144,6 +150,7 @@ namespace TilesLib.TileViewModels
 
 		public override Uri PageUri => new Uri("/PicasaEditor.xaml", UriKind.Relative);
 
+		[XmlIgnore]
 		public override IList MediaItems
 		{
 			get
@@ -154,6 +161,7 @@ namespace TilesLib.TileViewModels
 			}
 		}
 
+		[XmlIgnore]
 		public override object MediaItem { get => Photo; set => Photo = (Photo)value; }
 
 		async void LoadPhotos()

@@ -47,7 +47,11 @@ namespace System.Windows
 		public DependencyObject Parent
 		{
 			get => parent;
-			internal set { parent = value; RefreshTree(this); }
+			internal set
+			{
+				parent = value;
+				if (!HasLocalValue(DataContextProperty)) RefreshTree(this);
+			}
 		}
 
 		/// <summary>The elements directly below this one.</summary>

@@ -315,24 +315,26 @@ namespace System.Windows.Data
 			var steps = Steps;
 			for (int i = 0; o != null; i++)
 			{
-				if (watch) Watch(o);
+				if (watch) Watch(o, steps.Length == 0 ? null : steps[i]);
 				if (i >= steps.Length - 1) break;
 				o = o.GetType().GetProperty(steps[i])?.GetValue(o);
 			}
 			return o;
 		}
 
-		void Watch(object o)
+		/// <summary>Refreshes when the object's property on the path changes.</summary>
+		void Watch(object o, string step)
 		{
+			Action<string> changed = p => { if (string.IsNullOrEmpty(p) || p == step) Refresh(); };
 			if (o is INotifyPropertyChanged npc)
 			{
-				PropertyChangedEventHandler h = (s, e) => Refresh();
+				PropertyChangedEventHandler h = (s, e) => changed(e.PropertyName);
 				npc.PropertyChanged += h;
 				unhook.Add(() => npc.PropertyChanged -= h);
 			}
 			else if (o is DependencyObject d)
 			{
-				Action<string> h = p => Refresh();
+				Action<string> h = changed;
 				d.ValueChanged += h;
 				unhook.Add(() => d.ValueChanged -= h);
 			}
