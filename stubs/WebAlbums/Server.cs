@@ -18,7 +18,7 @@ namespace Stubs
 			{
 				response.ContentType = "application/atom+xml";
 				new XDocument(new XElement(atom + "feed", new XElement(atom + "title", Path.GetFileName(folder)),
-					Directory.GetFiles(folder).Select(f => new XElement(atom + "entry", new XElement(atom + "title", Path.GetFileName(f)),
+					Directory.GetFiles(folder).Order().Select(f => new XElement(atom + "entry", new XElement(atom + "title", Path.GetFileName(f)),
 						new XElement(atom + "content", new XAttribute("type", "image/jpeg"), new XAttribute("src", Address + "photos/" + Uri.EscapeDataString(Path.GetFileName(f)))))))).Save(response.OutputStream);
 			}
 			else if (path.StartsWith("/photos/") && File.Exists(Path.Combine(folder, Path.GetFileName(Uri.UnescapeDataString(path)))))
