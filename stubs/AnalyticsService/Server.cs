@@ -20,6 +20,7 @@ namespace Stubs
 			var item = XDocument.Load(request.InputStream).Descendants(service + "LogItem").Single().Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
 			lock (Items)
 				Items.Add(item);
+			Console.WriteLine("LogItem " + string.Join(", ", item.Select(kv => kv.Key + "=" + kv.Value)));
 			response.ContentType = "text/xml; charset=utf-8";
 			new XDocument(new XElement(soap + "Envelope", new XElement(soap + "Body", new XElement(service + "LogItemResponse",
 				new XElement(service + "LogItemResult", new XAttribute(XNamespace.Xmlns + "a", data),
