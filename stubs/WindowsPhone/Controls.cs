@@ -280,19 +280,14 @@ namespace System.Windows.Controls
 		internal override IEnumerable<FrameworkElement> Kids => Containers;
 	}
 
-	public class SelectionChangedEventArgs : RoutedEventArgs
-	{
-		public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
-		public IList RemovedItems { get; }
-		public IList AddedItems { get; }
-	}
+	public class SelectionChangedEventArgs : RoutedEventArgs { }
 
 	public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
 	public class ListBox : ItemsControl
 	{
 		public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(ListBox),
-			new PropertyMetadata(null, (d, e) => ((ListBox)d).SelectionChanged?.Invoke(d, new SelectionChangedEventArgs(new[] { e.OldValue }, new[] { e.NewValue }))));
+			new PropertyMetadata(null, (d, e) => ((ListBox)d).SelectionChanged?.Invoke(d, new SelectionChangedEventArgs())));
 
 		public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
 		public event SelectionChangedEventHandler SelectionChanged;

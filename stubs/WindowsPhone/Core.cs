@@ -233,8 +233,6 @@ namespace System.Windows.Threading
 		/// <summary>Runs the action once the phone's clock has passed the delay.</summary>
 		internal void BeginInvoke(Action a, TimeSpan delay) => timers.Add((now + delay, a));
 
-		public bool CheckAccess() => true;
-
 		/// <summary>Runs what is queued, and what falls due while the clock passes the given time; an exception
 		/// goes to Application.UnhandledException, and one that stays unhandled ends the app, as on the phone.</summary>
 		public static void Run(TimeSpan pass = default)

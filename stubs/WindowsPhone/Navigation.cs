@@ -14,7 +14,7 @@ using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
-	public enum NavigationMode { New, Back, Forward, Refresh, Reset }
+	public enum NavigationMode { New, Back }
 
 	public class NavigationEventArgs : EventArgs
 	{
@@ -35,10 +35,8 @@ namespace System.Windows.Navigation
 
 	public class NavigationFailedEventArgs : EventArgs
 	{
-		public NavigationFailedEventArgs(Uri uri, Exception exception) { Uri = uri; Exception = exception; }
+		public NavigationFailedEventArgs(Uri uri) { Uri = uri; }
 		public Uri Uri { get; }
-		public Exception Exception { get; }
-		public bool Handled { get; set; }
 	}
 
 	public class NavigationContext
@@ -122,7 +120,7 @@ namespace Microsoft.Phone.Controls
 			var page = mode == NavigationMode.Back ? backStack.Pop() : Create(uri);
 			if (page == null)
 			{
-				NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(uri, new ArgumentException("No page at " + uri)));
+				NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(uri));
 				return;
 			}
 			var args = new NavigationEventArgs(page, uri, mode);
@@ -228,10 +226,7 @@ namespace Microsoft.Phone.Shell
 		public event EventHandler Click;
 	}
 
-	public class ApplicationBarIconButton : ApplicationBarMenuItem
-	{
-		public Uri IconUri { get; set; }
-	}
+	public class ApplicationBarIconButton : ApplicationBarMenuItem { }
 }
 
 namespace Coding4Fun.Phone.Controls

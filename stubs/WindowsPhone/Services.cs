@@ -71,7 +71,7 @@ namespace WindowsPhone
 namespace System.Windows
 {
 	public enum MessageBoxButton { OK, OKCancel }
-	public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
+	public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2 }
 
 	public static class MessageBox
 	{
@@ -159,7 +159,6 @@ namespace Microsoft.Phone.Tasks
 	public class PhotoResult : TaskEventArgs
 	{
 		public Stream ChosenPhoto { get; set; }
-		public string OriginalFileName { get; set; }
 	}
 
 	/// <summary>A launcher: hands its fields to the phone.</summary>
@@ -340,7 +339,7 @@ namespace Microsoft.Phone.Marketplace
 
 namespace Microsoft.Devices
 {
-	public enum FlashMode { On = 1, Off = 2, Auto = 3 }
+	public enum FlashMode { On = 1, Off = 2 }
 
 	/// <summary>The camera's light, a device: the stand-in records whether it is on.</summary>
 	public class PhotoCamera
