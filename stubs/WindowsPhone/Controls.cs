@@ -83,6 +83,13 @@ namespace System.Windows
 					RefreshTree(kid);
 		}
 
+		/// <summary>A page left by Back is gone: its bindings let go of their sources.</summary>
+		internal void Discard()
+		{
+			foreach (var b in Bindings.Values) b.Unhook();
+			foreach (var kid in Kids) kid.Discard();
+		}
+
 		internal void RaiseLoaded() => Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
 		internal void RaiseUnloaded() => Unloaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
 	}

@@ -338,13 +338,26 @@ namespace System.Windows.Data
 			}
 		}
 
-		internal void Refresh()
+		internal void Unhook()
 		{
 			unhook.ForEach(u => u());
 			unhook.Clear();
-			object owner = Owner(true);
-			var steps = Steps;
-			object value = steps.Length == 0 ? Root : owner?.GetType().GetProperty(steps[steps.Length - 1])?.GetValue(owner);
+		}
+
+		internal void Refresh()
+		{
+			Unhook();
+			object value;
+			try
+			{
+				object owner = Owner(true);
+				var steps = Steps;
+				value = steps.Length == 0 ? Root : owner?.GetType().GetProperty(steps[steps.Length - 1])?.GetValue(owner);
+			}
+			catch (TargetInvocationException)
+			{
+				return; // as in Silverlight, a getter that throws leaves the target as it is
+			}
 			var prop = target.GetType().GetProperty(property);
 			updating = true;
 			try { prop?.SetValue(target, Xaml.XamlLoader.Convert(value, prop.PropertyType)); }

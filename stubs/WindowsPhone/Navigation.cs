@@ -127,6 +127,7 @@ namespace Microsoft.Phone.Controls
 			old?.NavigatedFrom(args);
 			old?.RaiseUnloaded();
 			if (old != null && mode == NavigationMode.New) backStack.Push(old);
+			else old?.Discard();
 			page.Address = uri;
 			page.NavigationService = new NavigationService(this);
 			page.NavigationContext = new NavigationContext(uri);

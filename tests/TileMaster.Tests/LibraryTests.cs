@@ -87,6 +87,25 @@ namespace TileMaster.Tests
 		}
 
 		[Fact]
+		public void A_second_tile_is_edited_after_the_first_used_the_picker()
+		{
+			Host.Launch();
+			Create("connection settings");
+			Create("search");
+			Host.Launch();
+			Edit(0);
+			Link("item");
+			Host.Frame.GoBack();
+			Host.Run();
+			Link("done");
+			Edit(1);
+
+			Assert.False(Phone.Exited);
+			Assert.Same(Tile(1), App.ViewModel.SelectedEditor.Tile);
+			Assert.IsType<TileEditor>(Host.Page);
+		}
+
+		[Fact]
 		public void An_image_from_the_photo_chooser_is_kept_for_Start_and_pinned_with_the_tile()
 		{
 			Host.Launch();
