@@ -118,8 +118,11 @@ namespace TileMaster.Tests
 			Assert.Empty(tiles[0].Children.OfType<TileController>());
 
 			var edit = PhoneHost.Host.Elements(controller).OfType<HyperlinkButton>().Single();
+			var main = Host.Page;
+			Release(-600);
 			Host.Click(edit);
 			Assert.IsType<TileEditor>(Host.Page);
+			Assert.Equal(0, ((Grid)main.FindName("LayoutRoot")).Margin.Left);
 			Host.Raise(edit, "Click", new RoutedEventArgs());
 			Assert.IsType<TileEditor>(Host.Page);
 		}
