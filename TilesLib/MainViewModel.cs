@@ -90,24 +90,28 @@ namespace TilesLib
 			ValidTileUpdating?.Invoke(this, new TileEventHandler { Tile = tile });
 		}
 
-		public void Load()
+		/// <summary>Works in the isolated store while holding its guard.</summary>
+		internal static void InStore(Action<IsolatedStorageFile> work)
 		{
 			IsoGuard.WaitOne();
 			try
 			{
 				using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-				{
-					if (!store.FileExists(TilesFile))
-						return;
-					using (var stream = store.OpenFile(TilesFile, FileMode.Open, FileAccess.Read))
-						Load(stream);
-				}
+					work(store);
 			}
 			finally
 			{
 				IsoGuard.ReleaseMutex();
 			}
 		}
+
+		public void Load() => InStore(store =>
+		{
+			if (!store.FileExists(TilesFile))
+				return;
+			using (var stream = store.OpenFile(TilesFile, FileMode.Open, FileAccess.Read))
+				Load(stream);
+		});
 
 		public void Load(byte[] tiles)
 		{
@@ -135,17 +139,11 @@ namespace TilesLib
 		{
 			if (loading)
 				return;
-			IsoGuard.WaitOne();
-			try
+			InStore(store =>
 			{
-				using (var store = IsolatedStorageFile.GetUserStoreForApplication())
 				using (var stream = store.CreateFile(TilesFile))
 					SaveTiles(stream);
-			}
-			finally
-			{
-				IsoGuard.ReleaseMutex();
-			}
+			});
 		}
 
 		public BaseTile GetTile(Guid id) => Tiles.FirstOrDefault(t => t.Guid == id);
@@ -203,19 +201,10 @@ namespace TilesLib
 		}
 
 		/// <summary>Appends date, type, message and trace (split by char 5, ended by char 6) to the log.</summary>
-		public static void LogError(string type, Exception e)
+		public static void LogError(string type, Exception e) => InStore(store =>
 		{
-			IsoGuard.WaitOne();
-			try
-			{
-				using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-				using (var writer = new StreamWriter(store.OpenFile(TileMaster.TileMasterPage.LogFile, FileMode.Append, FileAccess.Write)))
-					writer.Write(string.Join(((char)5).ToString(), DateTime.Now, type, e.Message, e.StackTrace) + (char)6);
-			}
-			finally
-			{
-				IsoGuard.ReleaseMutex();
-			}
-		}
+			using (var writer = new StreamWriter(store.OpenFile(TileMaster.TileMasterPage.LogFile, FileMode.Append, FileAccess.Write)))
+				writer.Write(string.Join(((char)5).ToString(), DateTime.Now, type, e.Message, e.StackTrace) + (char)6);
+		});
 	}
 }

@@ -68,20 +68,12 @@ namespace TilesLib.EditorViewModel
 		void KeepImage(Stream photo)
 		{
 			string path = ShellContent + "/" + Tile.Guid + ".jpg";
-			MainViewModel.IsoGuard.WaitOne();
-			try
+			MainViewModel.InStore(store =>
 			{
-				using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-				{
-					store.CreateDirectory(ShellContent);
-					using (var file = store.CreateFile(path))
-						photo.CopyTo(file);
-				}
-			}
-			finally
-			{
-				MainViewModel.IsoGuard.ReleaseMutex();
-			}
+				store.CreateDirectory(ShellContent);
+				using (var file = store.CreateFile(path))
+					photo.CopyTo(file);
+			});
 			Tile.Image = "isostore:/" + path;
 		}
 

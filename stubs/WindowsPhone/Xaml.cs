@@ -26,16 +26,22 @@ namespace System.Windows.Xaml
 
 		public static void Load(object component, XElement root)
 		{
-			var loader = new XamlLoader(component) { scope = component as FrameworkElement };
-			if (loader.scope != null) loader.scope.NameScope = loader.names;
+			var loader = new XamlLoader(component);
+			loader.ScopeAt(component);
 			loader.Fill(component, root);
 		}
 
 		public static DependencyObject LoadTemplate(DataTemplate template)
 		{
 			var loader = new XamlLoader(template.Component);
-			var root = (DependencyObject)loader.Create(template.Xml, r => { loader.scope = r as FrameworkElement; if (loader.scope != null) loader.scope.NameScope = loader.names; });
-			return root;
+			return (DependencyObject)loader.Create(template.Xml, loader.ScopeAt);
+		}
+
+		/// <summary>The root of what is loaded holds the names registered while loading it.</summary>
+		void ScopeAt(object root)
+		{
+			scope = root as FrameworkElement;
+			if (scope != null) scope.NameScope = names;
 		}
 
 		object Create(XElement e, Action<object> created = null)
