@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Data;
 using System.Windows.Threading;
 
@@ -233,11 +234,24 @@ namespace System.Windows.Threading
 		/// <summary>Runs the action once the phone's clock has passed the delay.</summary>
 		internal void BeginInvoke(Action a, TimeSpan delay) => timers.Add((now + delay, a));
 
+		/// <summary>Brings an await that began on the UI thread back to it, as the phone's UI thread does.</summary>
+		sealed class Context : SynchronizationContext
+		{
+			public override void Post(SendOrPostCallback d, object state) => queue.Enqueue(() => d(state));
+		}
+
 		/// <summary>Runs what is queued, and what falls due while the clock passes the given time; an exception
 		/// goes to Application.UnhandledException, and one that stays unhandled ends the app, as on the phone.</summary>
 		public static void Run(TimeSpan pass = default)
 		{
-			var until = now + pass;
+			var previous = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(new Context());
+			try { RunQueued(now + pass); }
+			finally { SynchronizationContext.SetSynchronizationContext(previous); }
+		}
+
+		static void RunQueued(TimeSpan until)
+		{
 			while (!WindowsPhone.Phone.Exited)
 			{
 				if (!queue.TryDequeue(out var a))
