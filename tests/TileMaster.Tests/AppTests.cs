@@ -79,7 +79,7 @@ namespace TileMaster.Tests
 		[Fact]
 		public void The_back_button_and_the_back_area_close_the_open_menu()
 		{
-			foreach (var close in new Action[] { () => Host.Click(Host.Find<Button>(b => (string)b.Content == "back")),
+			foreach (var close in new Action[] { () => Tap("back"),
 				() => Host.Raise(Named<ListBox>("OverlayList"), "MouseLeftButtonUp", new MouseButtonEventArgs()) })
 			{
 				Host.Launch();
@@ -169,7 +169,7 @@ namespace TileMaster.Tests
 		public void The_Info_button_goes_nowhere_and_breaks_nothing()
 		{
 			Host.Launch();
-			Host.Click(Host.Find<Button>(b => (string)b.Content == "info"));
+			Tap("info");
 
 			Assert.IsType<MainPage>(Host.Page);
 			Assert.False(Phone.Exited);

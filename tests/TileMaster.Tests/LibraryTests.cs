@@ -18,13 +18,11 @@ namespace TileMaster.Tests
 	{
 		BaseTile Tile(int index) => App.ViewModel.Tiles[index];
 
-		void Link(string text) => Host.Click(Host.Find<ButtonBase>(b => (string)b.Content == text));
-
 		/// <summary>Opens the tile's editor through the tile controller's Edit.</summary>
 		void Edit(int index)
 		{
 			Host.Raise(Items(Named<ListBox>("TileList"))[index], "Hold", new System.Windows.Input.GestureEventArgs());
-			Link("edit");
+			Tap("edit");
 		}
 
 		[Fact]
@@ -66,12 +64,12 @@ namespace TileMaster.Tests
 			Assert.Same(Tile(0), App.ViewModel.SelectedEditor.Tile);
 			Host.Find<TextBox>().Text = "wifi";
 
-			Link("colour");
+			Tap("colour");
 			Assert.Equal(Visibility.Visible, Named<ColorPicker>("ColorSelector").Visibility);
 			Named<ColorPicker>("ColorSelector").Color = Color.FromArgb(255, 1, 2, 3);
 			Host.Frame.GoBack();
 			Host.Run();
-			Link("item");
+			Tap("item");
 			var items = Named<ListBox>("ItemList");
 			Assert.Equal(4, items.Items.Count);
 			items.SelectedItem = items.Items[2];
@@ -81,7 +79,7 @@ namespace TileMaster.Tests
 			var tile = (ConnectionSettingsTile)Tile(0);
 			Assert.Equal(("wifi", Color.FromArgb(255, 1, 2, 3), TilesLib.ConnectionSettingsType.Cellular), (tile.Title, tile.Color, tile.Setting));
 
-			Link("done");
+			Tap("done");
 			Assert.IsType<MainPage>(Host.Page);
 			Assert.Null(App.ViewModel.OpenedTile);
 		}
@@ -94,10 +92,10 @@ namespace TileMaster.Tests
 			Create("search");
 			Host.Launch();
 			Edit(0);
-			Link("item");
+			Tap("item");
 			Host.Frame.GoBack();
 			Host.Run();
-			Link("done");
+			Tap("done");
 			Edit(1);
 
 			Assert.False(Phone.Exited);
@@ -111,7 +109,7 @@ namespace TileMaster.Tests
 			Host.Launch();
 			Create("flashlight");
 			Edit(0);
-			Link("image");
+			Tap("image");
 			Assert.Equal("choose image", Named<TextBlock>("HeaderText").Text);
 			var sources = Named<ListBox>("SourceList");
 			Phone.Results.Enqueue(new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = new MemoryStream(new byte[] { 1, 2, 3 }) });
@@ -122,7 +120,7 @@ namespace TileMaster.Tests
 			Assert.Equal("isostore:/Shared/ShellContent/" + Tile(0).Guid + ".jpg", Tile(0).Image);
 			Assert.Equal(3, IsolatedStorageFile.GetUserStoreForApplication().OpenFile("Shared/ShellContent/" + Tile(0).Guid + ".jpg", FileMode.Open).Length);
 
-			Link("pin");
+			Tap("pin");
 			var pinned = ShellTile.ActiveTiles.Last();
 			Assert.Equal(("/Empty.xaml?from=" + Tile(0).Guid, "flashlight", Tile(0).Image), (pinned.NavigationUri.OriginalString, pinned.Data.Title, pinned.Data.BackgroundImage.OriginalString));
 		}
@@ -135,7 +133,7 @@ namespace TileMaster.Tests
 			Host.Launch();
 			Assert.Equal(new[] { true, true, false }, App.ViewModel.TileEditors.Take(3).Select(e => e.AvailableFeature));
 			Edit(0);
-			Link("done");
+			Tap("done");
 			Assert.IsType<TileEditor>(Host.Page);
 
 			Host.Launch();
@@ -152,7 +150,7 @@ namespace TileMaster.Tests
 			Create("sms");
 			Assert.Null(ScheduledActionService.Find("Tile updater"));
 			Edit(0);
-			Link("pin");
+			Tap("pin");
 			Host.Launch();
 
 			Assert.True(Tile(0).IsPinned);

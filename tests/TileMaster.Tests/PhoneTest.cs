@@ -24,8 +24,11 @@ namespace TileMaster.Tests
 		/// <summary>The elements a list made for its items.</summary>
 		protected static List<FrameworkElement> Items(ItemsControl list) => PhoneHost.Host.Elements(list).Where(e => e.Parent == list).ToList();
 
+		/// <summary>Taps the button that shows the text.</summary>
+		protected void Tap(string text) => Host.Click(Host.Find<ButtonBase>(b => (string)b.Content == text));
+
 		/// <summary>Creates a tile of the kind through the main page's menu.</summary>
-		protected void Create(string kind) => Host.Click(Host.Find<Button>(b => (string)b.Content == kind));
+		protected void Create(string kind) => Tap(kind);
 
 		protected void Drag(double x) => Host.Raise(Named<Grid>("LayoutRoot"), "ManipulationDelta",
 			new ManipulationDeltaEventArgs { DeltaManipulation = new ManipulationDelta { Translation = new Point(x, 0) } });

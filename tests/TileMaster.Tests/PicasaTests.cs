@@ -35,7 +35,7 @@ namespace TileMaster.Tests
 			tile.Address = feed;
 			Host.Frame.Navigate(tile.EditUri);
 			Host.Run();
-			Host.Click(Host.Find<HyperlinkButton>(b => (string)b.Content == "item"));
+			Tap("item");
 			var photos = Named<ListBox>("ItemList");
 			if (photo >= 0 && Host.RunUntil(() => photos.Items.Count == 2))
 				photos.SelectedItem = photos.Items[photo];
