@@ -14,6 +14,7 @@ namespace Stubs
 		protected override void Answer(HttpListenerRequest request, HttpListenerResponse response)
 		{
 			string path = request.Url.AbsolutePath;
+			string picture = Path.Combine(folder, Path.GetFileName(Uri.UnescapeDataString(path)));
 			if (path == "/feed")
 			{
 				response.ContentType = "application/atom+xml";
@@ -21,8 +22,8 @@ namespace Stubs
 					Directory.GetFiles(folder).Order().Select(f => new XElement(atom + "entry", new XElement(atom + "title", Path.GetFileName(f)),
 						new XElement(atom + "content", new XAttribute("type", "image/jpeg"), new XAttribute("src", Address + "photos/" + Uri.EscapeDataString(Path.GetFileName(f)))))))).Save(response.OutputStream);
 			}
-			else if (path.StartsWith("/photos/") && File.Exists(Path.Combine(folder, Path.GetFileName(Uri.UnescapeDataString(path)))))
-				using (var file = File.OpenRead(Path.Combine(folder, Path.GetFileName(Uri.UnescapeDataString(path)))))
+			else if (path.StartsWith("/photos/") && File.Exists(picture))
+				using (var file = File.OpenRead(picture))
 					file.CopyTo(response.OutputStream);
 			else
 				response.StatusCode = 404;
