@@ -189,7 +189,7 @@ namespace BackAgentDecoupling
 
         public void SaveToMediaLibrary(BitmapImage image, string fileName)
         {
-            MediaLibrary library = new MediaLibrary();
+            using MediaLibrary library = new MediaLibrary();
             using (MemoryStream ms = new MemoryStream())
             {
                 WriteableBitmap wB = new WriteableBitmap(image);
@@ -202,7 +202,6 @@ namespace BackAgentDecoupling
                 if (library.SavePicture(fileName, ms) != null)
                     MessageBox.Show("Picture saved!");
             }
-            library.Dispose();
         }
 
         public MessageBoxResult MessageBoxShow(string msg, string title, MessageBoxButton btns)

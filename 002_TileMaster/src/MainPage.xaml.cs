@@ -64,6 +64,8 @@ namespace TileMaster
 							storage.DeleteFile(ResourceStrings.GetStringResource(3797) + fileName);
 						}
 					}
+					IsolatedStorageSettings.ApplicationSettings[ResourceStrings.GetStringResource(3723)] = MainViewModel.ContentVersion;
+					IsolatedStorageSettings.ApplicationSettings.Save();
 				}
 
 

@@ -28,6 +28,10 @@ namespace TileMaster.Tests
 				store.CreateFile("3658").Dispose();
 			Host.Launch();
 			Assert.Equal(Visibility.Collapsed, Named<Grid>("WelcomeGrid").Visibility);
+
+			IsolatedStorageSettings.ApplicationSettings["3723"] = "0";
+			Host.Launch();
+			Assert.Equal(MainViewModel.ContentVersion, IsolatedStorageSettings.ApplicationSettings["3723"]);
 		}
 
 		[Fact]
