@@ -23,15 +23,15 @@ namespace TileMaster
             base.OnNavigatedTo(e);
 
             // The cast throws if the opened tile is another kind. Null means no tile is open.
-            FlashlightTile Slide = (FlashlightTile)App.ViewModel.OpenedTile;
+            FlashlightTile tile = (FlashlightTile)App.ViewModel.OpenedTile;
 
-            if (Slide != null)
+            if (tile != null)
             {
                 // SwitchCommand toggles, so it runs only when the light is off. The leaving
                 // handler mirrors this to switch it off again.
-                if (!Slide.IsOn)
+                if (!tile.IsOn)
                 {
-                    Slide.SwitchCommand.Execute(null);
+                    tile.SwitchCommand.Execute(null);
                 }
             }
         }
@@ -40,13 +40,13 @@ namespace TileMaster
         {
             base.OnNavigatingFrom(e);
 
-            FlashlightTile Slide = (FlashlightTile)App.ViewModel.OpenedTile;
+            FlashlightTile tile = (FlashlightTile)App.ViewModel.OpenedTile;
 
-            if (Slide != null)
+            if (tile != null)
             {
-                if (Slide.IsOn)
+                if (tile.IsOn)
                 {
-                    Slide.SwitchCommand.Execute(null);
+                    tile.SwitchCommand.Execute(null);
                 }
             }
 

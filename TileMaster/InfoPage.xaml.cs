@@ -43,15 +43,15 @@ namespace TileMaster
                             // Records are separated by char 6 and fields by char 5. The trailing
                             // separator leaves an empty last piece, and the loop stops at the
                             // first empty piece, so any records after one are never shown.
-                            foreach (string file in content.Split(new char[] { (char)6 }))
+                            foreach (string record in content.Split(new char[] { (char)6 }))
                             {
-                                if (file == "") 
+                                if (record == "") 
                                     break;
 
                                 // Each record needs at least four fields. A shorter one throws,
                                 // the catch swallows it, and the list is never bound, so no
                                 // entries appear at all.
-                                string[] splits = file.Split(new char[] { (char)5 });
+                                string[] splits = record.Split(new char[] { (char)5 });
                                 items.Add(new LogItem()
                                 {
                                     Date = splits[0],

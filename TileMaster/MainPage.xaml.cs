@@ -25,7 +25,7 @@ namespace TileMaster
 		private double MenuMaxOffset = -398;
 		private bool _slidingAllowed = true;
 		private bool _storyBoardFinished = false;
-		private bool _isFirstVisit = false;
+		private bool _firstTileLoaded = false;
 		private XDocument _applicationXDocument = new XDocument();
 		private TileController beingDragged = null;
 		private Storyboard _menuMoveStoryboard;
@@ -112,11 +112,11 @@ namespace TileMaster
 
 				// A fast swipe decides the direction: leftward opens to MenuMaxOffset, rightward
 				// closes to 0.
-				DoTheMenu(true, (e.FinalVelocities.LinearVelocity.X < 0) ? MenuMaxOffset : 0);
+				MoveMenu(true, (e.FinalVelocities.LinearVelocity.X < 0) ? MenuMaxOffset : 0);
 			}
 			else if (!this._storyBoardFinished)
 			{
-				DoTheMenu(false, 0);
+				MoveMenu(false, 0);
 			}
 			else
 			{
@@ -126,7 +126,7 @@ namespace TileMaster
 			}
 		}
 
-		private void DoTheMenu(bool ValidSwipe, double Offset)
+		private void MoveMenu(bool ValidSwipe, double Offset)
 		{
 			// A slow release snaps open only past -240, else closed.
 			if (!_slidingAllowed)
@@ -166,15 +166,15 @@ namespace TileMaster
 				// below toggles.
 				if (ThicknessAnimation.GetTo(this._fullAnimation).Left != 0)
 				{
-					this.DoTheMenu(true, (ThicknessAnimation.GetTo(this._fullAnimation).Left == 0) ? MenuMaxOffset : 0);
+					this.MoveMenu(true, (ThicknessAnimation.GetTo(this._fullAnimation).Left == 0) ? MenuMaxOffset : 0);
 				}
 				return;
 			}
-			this.DoTheMenu(true, (ThicknessAnimation.GetTo(this._fullAnimation).Left == 0) ? MenuMaxOffset : 0);
+			this.MoveMenu(true, (ThicknessAnimation.GetTo(this._fullAnimation).Left == 0) ? MenuMaxOffset : 0);
 		}
 
 
-		void lBox_StorageTile_DateTiles_UpdateLayoutAndScrollIntoView(object sender, TileEventHandler e)
+		void ViewModel_ValidTileUpdating(object sender, TileEventHandler e)
 		{
 
 			this.TileList.UpdateLayout();
@@ -285,7 +285,7 @@ namespace TileMaster
 
 			// Runs once per page instance because of the early return above.
 			Application.Current.Resources.Add(ResourceStrings.GetStringResource(3349), App.ViewModel);
-			App.ViewModel.ValidTileUpdating += lBox_StorageTile_DateTiles_UpdateLayoutAndScrollIntoView;
+			App.ViewModel.ValidTileUpdating += ViewModel_ValidTileUpdating;
 
 
 			this.WelcomeGrid.DataContext = App.ViewModel;
@@ -306,9 +306,9 @@ namespace TileMaster
 			var grid = sender as Grid;
 			var sb = (Storyboard)grid.Resources[ResourceStrings.GetStringResource(3328)];
 
-			if (!this._isFirstVisit)
+			if (!this._firstTileLoaded)
 			{
-				this._isFirstVisit = true;
+				this._firstTileLoaded = true;
 				// Attached only for the first tile; it sets the page DataContext once.
 				sb.Completed += (s, ea) =>
 				{

@@ -51,7 +51,7 @@ namespace TileMaster
             }
         }
 
-        private void MyButton_Click(object sender, RoutedEventArgs e)
+        private void Done_Click(object sender, RoutedEventArgs e)
         {
             // Going back is skipped when started from a pin, and any navigation exception is
             // swallowed.
