@@ -265,7 +265,7 @@ namespace TileMaster
 
                     // The event is never set, so this blocks the thread for the full 5000 ms
                     // before the handler returns.
-                    var waitOne = new System.Threading.ManualResetEvent(false).WaitOne(5000);
+                    new System.Threading.ManualResetEvent(false).WaitOne(5000);
                 }
             }
         }

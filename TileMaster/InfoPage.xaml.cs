@@ -100,7 +100,7 @@ namespace TileMaster
                 return;
             }
 
-            MessageBoxResult m = MessageBox.Show("no error to report");
+            MessageBox.Show("no error to report");
         }
 
 

@@ -185,7 +185,7 @@ namespace TileMaster
 
 		private void page_MouseEnter(object sender, MouseEventArgs e)
 		{
-			var src = ((RoutedEventArgs)e).OriginalSource as UIElement;
+			var src = e.OriginalSource as UIElement;
 			// Touches starting inside an element that blocks manipulation disable sliding until
 			// the pointer leaves.
 			if (src != null && LinqHelper.Ancestors(src).OfType<UIElement>().Any(c => TilesLib.Helper.GetBlockManipulation(c)))

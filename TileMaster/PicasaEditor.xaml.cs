@@ -31,9 +31,9 @@ namespace TileMaster
         /// </summary>
         private void OnDoubleTap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
         {
-            PhotoTransform.TranslateX = PhotoTransform.TranslateY = 0f;
-            PhotoTransform.ScaleX = PhotoTransform.ScaleY = 1f;
-            PhotoTransform.Rotation = 0f;
+            PhotoTransform.TranslateX = PhotoTransform.TranslateY = 0;
+            PhotoTransform.ScaleX = PhotoTransform.ScaleY = 1;
+            PhotoTransform.Rotation = 0;
         }
 
         private void OnDragDelta(object sender, DragDeltaGestureEventArgs e)

@@ -20,7 +20,7 @@ namespace TileMaster
 
             // One 5-pixel strip per step of height, rounded up: height 23 gives Ceiling(4.6) = 5
             // strips.
-            int Rectangles = (int)(Math.Ceiling(NewSize.Height / (double)5f));
+            int Rectangles = (int)Math.Ceiling(NewSize.Height / 5);
 
             // Strips are trimmed or appended at the end, so existing ones are reused. An equal
             // count removes nothing.
@@ -40,7 +40,7 @@ namespace TileMaster
                 for (int I = 0; I < Add; I++)
                 {
                     Rectangle Rect = new Rectangle();
-                    Rect.Height = (double)5f;
+                    Rect.Height = 5;
 
                     // Each strip's fill is bound to this control's Background, so later background
                     // changes reach every strip.
